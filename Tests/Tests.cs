@@ -5,9 +5,7 @@ using System.Reflection;
 using DEXi;
 using Xunit;
 
-// the programs write to Console, which the tests redirect
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
+// one class, so its tests run one at a time while Console is redirected
 public class Tests
 {
     static readonly string Sample = Path.Combine(AppContext.BaseDirectory, "Hire.dxi");

@@ -38,7 +38,7 @@ public class Tests
     public void DEXiEvalReportsBadInputs(string inputs, string message)
     {
         var (rc, output) = Run("DEXiEval", Sample, inputs);
-        Assert.Equal(0, rc);
+        Assert.Equal(1, rc);
         Assert.Contains(message + "\n", output);
         Assert.DoesNotContain("Output values", output);
     }
@@ -46,8 +46,10 @@ public class Tests
     [Fact]
     public void DEXiEvalReportsBadFileAndArguments()
     {
-        Assert.Contains("Exception: ", Run("DEXiEval", "missing.dxi", "EDU=high").Item2);
-        var (rc, output) = Run("DEXiEval", Sample);
+        var (rc, output) = Run("DEXiEval", "missing.dxi", "EDU=high");
+        Assert.Equal(1, rc);
+        Assert.Contains("Exception: ", output);
+        (rc, output) = Run("DEXiEval", Sample);
         Assert.Equal(1, rc);
         Assert.Contains("Usage: DEXiEval file_name variables", output);
     }
@@ -73,6 +75,7 @@ public class Tests
         Assert.Contains("Output values: " + m.OutputValues, lines);
         Assert.Contains("  FIT        " + m.OutputValuesString(1), lines);
         Assert.Equal(1, Run("TestDEXi").Item1);
+        Assert.Equal(1, Run("TestDEXi", "missing.dxi").Item1);
     }
 
     [Fact]

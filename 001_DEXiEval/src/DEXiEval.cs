@@ -44,9 +44,8 @@ namespace DEXiEval
             catch (Exception e)
             {
                 Console.WriteLine("Exception: " + e.Message);
-                // Exceptions also return 0, so the exit code does not separate a failed load or
-                // evaluation from success; only a wrong argument count yields 1.
-                return 0;
+                // A failed load or evaluation yields 1, like a wrong argument count.
+                return 1;
             }
 
         }

@@ -16,7 +16,7 @@ namespace TestDEXi
                 if (args.Length != 1)
                 {
                     Console.WriteLine("Usage: TestDEXi input_DEXi_model.dxi");
-                    // Exit code 1 is returned only for a wrong argument count.
+                    // Exit code 1 is returned for a wrong argument count or an exception.
                     return 1;
                 }
 
@@ -144,9 +144,9 @@ namespace TestDEXi
             // report exceptions
             catch (Exception ex)
             {
-                // Every failure, including a bad model file, is only printed; the process still
-                // returns 0.
+                // Every failure, including a bad model file, is printed and returns 1.
                 Console.WriteLine("TestDEXi: Exception: " + ex.Message);
+                return 1;
             }
 
             return 0;

@@ -108,7 +108,7 @@ namespace TestDEXi
 
                     // evaluate a random alternative
                     Console.WriteLine("\nEvaluating a random alternative");
-                    System.Random rand = new Random();
+                    Random rand = new Random();
 
                     // Clears the previous inputs so that only the values set below feed the
                     // evaluation.
@@ -170,7 +170,7 @@ namespace TestDEXi
                 Rule rule1 = attr.FunctionValue(args);
                 // Compares references, so a mismatch is flagged when FunctionValue returns a
                 // different Rule object than Rule(i), even one with equal bounds.
-                String error = (object)rule == (object)rule1 ? " " : " !error! ";
+                String error = rule == rule1 ? " " : " !error! ";
 
                 // args.ToString() on an int array prints the type name rather than the values; the
                 // values are printed after the interval.

@@ -158,8 +158,8 @@ namespace TestDEXi
             Console.Write("\nFunction of " + attr.Name + " depends on:");
             for (int j = 0; j < attr.AttributeCount; j++)
             {
-                Attribute attr1 = attr.Attributes[j];
-                Console.Write(" " + attr1.Name);
+                Attribute subAttr = attr.Attributes[j];
+                Console.Write(" " + subAttr.Name);
             }
             Console.WriteLine();
 
@@ -167,10 +167,10 @@ namespace TestDEXi
             {
                 Rule rule = attr.Rule(i);
                 int[] args = attr.IndexToArgs(i);
-                Rule rule1 = attr.FunctionValue(args);
+                Rule functionRule = attr.FunctionValue(args);
                 // Compares references, so a mismatch is flagged when FunctionValue returns a
                 // different Rule object than Rule(i), even one with equal bounds.
-                String error = rule == rule1 ? " " : " !error! ";
+                String error = rule == functionRule ? " " : " !error! ";
 
                 // args.ToString() on an int array prints the type name rather than the values; the
                 // values are printed after the interval.
@@ -180,8 +180,8 @@ namespace TestDEXi
                 // dump argument values
                 for (int j = 0; j < attr.AttributeCount; j++)
                 {
-                    Attribute attr1 = attr.Attributes[j];
-                    Console.Write(" " + attr1.ScaleValue(args[j]));
+                    Attribute subAttr = attr.Attributes[j];
+                    Console.Write(" " + subAttr.ScaleValue(args[j]));
                 }
 
                 // Low and High are scale indices of this attribute, printed here as scale value
